@@ -51,22 +51,22 @@ namespace TBWJapanese.UIFix
 
             // First retry: CRLF becomes LF, any whitespace run becomes one space, and the ends are
             // trimmed, so "Hello,\r\n  world " is looked up as "Hello, world".
-            var nextWordDialogue = System.Text.RegularExpressions.Regex.Replace(
+            var normalised = System.Text.RegularExpressions.Regex.Replace(
                 text.Replace("\r\n", "\n"),
                 @"\s+",
                 " ").Trim();
             // Adds a space after a sentence mark that runs straight into a letter, so "Done.Next"
             // becomes "Done. Next".
-            nextWordDialogue = System.Text.RegularExpressions.Regex.Replace(
-                nextWordDialogue,
+            normalised = System.Text.RegularExpressions.Regex.Replace(
+                normalised,
                 @"(?<=[.!?])(?=[A-Za-z])",
                 " ");
             // Skipped when normalising changed nothing, since that lookup would repeat the first
             // one.
-            if (!string.Equals(nextWordDialogue, text, StringComparison.Ordinal))
+            if (!string.Equals(normalised, text, StringComparison.Ordinal))
             {
-                translated = apply(nextWordDialogue);
-                if (!string.Equals(translated, nextWordDialogue, StringComparison.Ordinal))
+                translated = apply(normalised);
+                if (!string.Equals(translated, normalised, StringComparison.Ordinal))
                 {
                     return SafePunctuation(translated);
                 }
@@ -74,11 +74,11 @@ namespace TBWJapanese.UIFix
 
             // Second retry uses the normalised text in lowercase, so it only runs when that text
             // holds uppercase letters.
-            var lowercaseMechanics = nextWordDialogue.ToLowerInvariant();
-            if (!string.Equals(lowercaseMechanics, nextWordDialogue, StringComparison.Ordinal))
+            var lowercase = normalised.ToLowerInvariant();
+            if (!string.Equals(lowercase, normalised, StringComparison.Ordinal))
             {
-                translated = apply(lowercaseMechanics);
-                if (!string.Equals(translated, lowercaseMechanics, StringComparison.Ordinal))
+                translated = apply(lowercase);
+                if (!string.Equals(translated, lowercase, StringComparison.Ordinal))
                 {
                     return SafePunctuation(translated);
                 }
@@ -87,7 +87,7 @@ namespace TBWJapanese.UIFix
             // Direct fallback for this one normalised string, reached only when all three lookups
             // miss it.
             if (string.Equals(
-                nextWordDialogue,
+                normalised,
                 "Hits multiple targets. Costs 1 mana per target. To fire early, select an existing target again.",
                 StringComparison.Ordinal))
             {

@@ -212,8 +212,7 @@ namespace TBWJapanese
                 // earlier entries were handled on their own calls.
                 object entry = list[list.Count - 1];
                 if (entry == null) return;
-                object built = AccessTools.Field(entry.GetType(), "myText")?.GetValue(entry);
-                TMP_Text text = built as TMP_Text;
+                TMP_Text text = AccessTools.Field(entry.GetType(), "myText")?.GetValue(entry) as TMP_Text;
                 if (text == null) return;
                 string replaced = ReplaceLabels(text.text);
                 // Skip the assignment when the label is unchanged: ReplaceLabels returns the same
